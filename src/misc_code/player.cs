@@ -395,10 +395,10 @@ public class player : MonoBehaviour
             Debug.Log(hit.transform.name);
             if(Vector3.Distance(transform.position, hit.point) <= 1)
             {
-                if (hit.transform.GetComponent<enemy>())
+                if (hit.transform.GetComponent<goon>())
                 {
-                    hit.transform.GetComponent<enemy>().health -= 15;
-                    if (hit.transform.GetComponent<enemy>().health <= 0)
+                    hit.transform.GetComponent<goon>().health -= 15;
+                    if (hit.transform.GetComponent<goon>().health <= 0)
                     {
                         hit.transform.GetComponent<Rigidbody>().velocity += cam.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0)).direction.normalized * knockback;
                     }

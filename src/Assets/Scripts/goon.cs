@@ -6,7 +6,7 @@ using UnityEngine.AI;
 public class goon : MonoBehaviour
 {
     private Rigidbody rb;
-    private float health = 100f;
+    public float health = 100f;
     private NavMeshAgent nav;
     public bool alert;
     private float timer = 3, shootTimer = 1.5f;
