@@ -117,6 +117,8 @@ namespace UnityEngine
             }
         }
 
+        public static bool GetIgnoreCollision(Collider a, Collider b) => ignored.Contains((a, b));
+
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask = ~4) =>
             Cast(ray.origin, ray.direction, Vector3.zero, maxDistance, layerMask, out hit);
 

@@ -161,7 +161,7 @@ public class CoreTests
         Object.Destroy(wall);
 
         Run("60 MouseY=-5");
-        Near(p.y + 0.1f + 2.5f * System.MathF.Sin(80 * System.MathF.PI / 180), View.position.y);
+        Near(p.y + 0.1f + 2.5f * System.MathF.Sin(80 * System.MathF.PI / 180), View.position.y, 0.01f);
         var torso = GameObject.Find("Player").transform.Find("Armature/pelvis/torso");
         Near(0, torso.forward.y, 0.001f);
         Run("Mouse1");

@@ -21,6 +21,7 @@ static class Game
         New();
         Run("", "Return");
         Goon.enabled = goon;
+        Goon.GetComponent<Rigidbody>().velocity = Vector3.zero;
     }
 
     public static void Run(params string[] lines)
