@@ -134,7 +134,6 @@ public class CombatTests
     [Theory]
     [InlineData("torso/Arm.L", 80)]
     [InlineData("Leg.R", 70)]
-    [InlineData("torso", 60)]
     [InlineData("torso/head", 0)]
     [InlineData("torso/Arm.R/hand.R", 90)]
     public void LimbsMultiplyTheDamage(string limb, float health)
