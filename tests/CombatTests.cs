@@ -33,6 +33,17 @@ public class CombatTests
         return b;
     }
 
+    // a fresh scene: the goon at (0, 0.9, 6) and a fast bullet, the player's or the goon's, fired through one of its limbs
+    static goon FireThrough(string limb, bool byGoon)
+    {
+        Play();
+        var goon = Place(new Vector3(0, 0.9f, 6));
+        var at = Limb(limb).position;
+        Shoot(at - new Vector3(0, 0, 1.5f), at, 50, byGoon ? goon.gameObject : Player.gameObject);
+        Run("10");
+        return goon;
+    }
+
     // runs frames until the goon fires a new bullet; returns it and the frames it took
     static (bullet, int) NextShot(goon goon)
     {
@@ -118,11 +129,8 @@ public class CombatTests
     [Fact]
     public void FastBulletsHitThroughTheirPathAndSlowOnesOnContact()
     {
-        Play();
-        var goon = Place(new Vector3(0, 0.9f, 6));
+        var goon = FireThrough("torso", byGoon: false);
         var torso = Limb("torso").position;
-        Shoot(torso - new Vector3(0, 0, 1.5f), torso, 50, Player.gameObject);
-        Run("10");
         Assert.Equal((60f, false), (goon.health, goon.alert));
         Assert.NotEqual(Vector3.zero, Limb("torso").GetComponent<Rigidbody>().velocity);
         Shoot(torso - new Vector3(0, 0, 0.5f), torso, 2, Player.gameObject);
@@ -138,23 +146,13 @@ public class CombatTests
     [InlineData("torso/Arm.R/hand.R", 90)]
     public void LimbsMultiplyTheDamage(string limb, float health)
     {
-        Play();
-        var goon = Place(new Vector3(0, 0.9f, 6));
-        var at = Limb(limb).position;
-        Shoot(at - new Vector3(0, 0, 1.5f), at, 50, Player.gameObject);
-        Run("10");
-        Assert.Equal(health, goon.health);
+        Assert.Equal(health, FireThrough(limb, byGoon: false).health);
     }
 
     [Fact]
     public void ABulletNeverHitsItsOwner()
     {
-        Play();
-        var goon = Place(new Vector3(0, 0.9f, 6));
-        var torso = Limb("torso").position;
-        Shoot(torso - new Vector3(0, 0, 1.5f), torso, 50, goon.gameObject);
-        Run("10");
-        Assert.Equal(100f, goon.health);
+        Assert.Equal(100f, FireThrough("torso", byGoon: true).health);
         Assert.Single(Bullets);
     }
 
