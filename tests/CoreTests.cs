@@ -138,6 +138,12 @@ public class CoreTests
         Player.transform.position = new Vector3(0, 5, 0);
         Run("Space", "", "Space", "10");
         Assert.True(Player.transform.position.y < 5);
+        for (int wait = 1; wait <= 6; wait++)
+        {
+            Play();
+            Run(wait.ToString(), "Space", "10");
+            Assert.True(Player.transform.position.y > 1.2f);
+        }
     }
 
     [Fact]

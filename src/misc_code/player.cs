@@ -6,6 +6,7 @@ public class player : MonoBehaviour
     Rigidbody rb;
     float btnTimer = 3;
     float vert;
+    bool jumpPressed; //space is read in Update, used by the next physics step
     float fireRate = 0.3f; //delay in seconds between shots
     float crossHeight;
     float speed = 2;
@@ -90,6 +91,10 @@ public class player : MonoBehaviour
             {
                 aiming = false;
             }
+            if (Input.GetKeyDown(KeyCode.Space))
+            {
+                jumpPressed = true;
+            }
             if (Input.GetKeyDown(KeyCode.Q))
             {
                 slow = !slow;
@@ -120,6 +125,7 @@ public class player : MonoBehaviour
         if (health > 0)
         {
             move();
+            jumpPressed = false;
             turn();
             pose();
         }
@@ -448,7 +454,7 @@ public class player : MonoBehaviour
             anim.SetFloat("DirY", verti);
             anim.SetBool("jumping", false);
             vert = 0;
-            if (Input.GetKeyDown(KeyCode.Space)) //jump
+            if (jumpPressed) //jump
             {
                 vert = jump;
             }
