@@ -93,7 +93,9 @@ public class CombatTests
     {
         Play();
         var gun = GameObject.Find("Player").transform.Find("Gun");
-        Run("G");
+        Player.transform.position = new Vector3(20, 0.9f, 20);
+        Run("", "G");
+        Assert.InRange(Vector3.Angle(gun.forward, Crosshair.direction), 0, 1);
         var grenade = GameObject.Find("Grenade(Clone)");
         var p = Player.transform;
         Assert.InRange(Vector3.Distance(grenade.transform.position, gun.position + (p.right + p.up) * 0.5f), 0, 0.01f);

@@ -303,11 +303,11 @@ public class player : MonoBehaviour
         else
         {
             target = cam.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0)).direction.normalized * 10;
-            gun.transform.LookAt(target);
+            gun.transform.LookAt(gun.transform.position + target);
             Debug.DrawRay(gun.transform.position, target, Color.red);
             if (Input.GetKeyDown(KeyCode.G))
             {
-                toss(target);
+                toss(gun.transform.position + target);
             }
         }
         //check for input on fire - mb1
