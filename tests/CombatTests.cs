@@ -256,6 +256,7 @@ public class CombatTests
         Assert.True(Player.GetComponent<Rigidbody>().useGravity);
         var pelvis = GameObject.Find("Player").transform.Find("Armature/pelvis");
         Assert.False(pelvis.Find("torso").GetComponent<Rigidbody>().isKinematic);
+        Assert.Equal(ConfigurableJointMotion.Limited, pelvis.Find("torso").GetComponent<ConfigurableJoint>().angularXMotion);
         var p = Player.transform.position;
         Run("30 W Mouse1 Mouse0");
         Assert.Equal((p.x, p.z), (Player.transform.position.x, Player.transform.position.z));

@@ -677,9 +677,9 @@ public class player : MonoBehaviour
                         joint.xMotion = ConfigurableJointMotion.Locked;
                         joint.yMotion = ConfigurableJointMotion.Locked;
                         joint.zMotion = ConfigurableJointMotion.Locked;
-                        joint.angularXMotion = ConfigurableJointMotion.Locked;
-                        joint.angularYMotion = ConfigurableJointMotion.Locked;
-                        joint.angularZMotion = ConfigurableJointMotion.Locked;
+                        joint.angularXMotion = ConfigurableJointMotion.Limited;
+                        joint.angularYMotion = ConfigurableJointMotion.Limited;
+                        joint.angularZMotion = ConfigurableJointMotion.Limited;
                         limit.limit = 90;
                         joint.highAngularXLimit = limit;
                         limit.limit = 0;
