@@ -142,13 +142,15 @@ public class CombatTests
     }
 
     [Theory]
-    [InlineData("torso/Arm.L", 80)]
-    [InlineData("Leg.R", 70)]
-    [InlineData("torso/head", 0)]
-    [InlineData("torso/Arm.R/hand.R", 90)]
-    public void LimbsMultiplyTheDamage(string limb, float health)
+    [InlineData("torso/Arm.L", 80, -1)]
+    [InlineData("Leg.R", 70, 0.15)]
+    [InlineData("torso/head", 0, 0)]
+    [InlineData("torso/Arm.R/hand.R", 90, 0.81)]
+    public void LimbsMultiplyTheDamageAndTheHurtReactionFacesTheWound(string limb, float health, float hurtX)
     {
-        Assert.Equal(health, FireThrough(limb, byGoon: false).health);
+        var goon = FireThrough(limb, byGoon: false);
+        Assert.Equal(health, goon.health);
+        Assert.Equal(hurtX, goon.GetComponent<Animator>().GetFloat("hurtX"), 0.02f);
     }
 
     [Fact]

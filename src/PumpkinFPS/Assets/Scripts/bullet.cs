@@ -157,7 +157,7 @@ public class bullet : MonoBehaviour
 
 
         wound.z = target.transform.position.z;
-        var angle = Vector3.SignedAngle(target.transform.position, wound, target.transform.forward);
+        var angle = Vector3.SignedAngle(target.transform.up, wound - target.transform.position, target.transform.forward);
         var h = target.transform.up;
         h = Quaternion.AngleAxis(angle, target.transform.forward) * h;
         h = h.normalized;
