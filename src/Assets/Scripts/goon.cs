@@ -93,11 +93,11 @@ public class goon : MonoBehaviour
         {
             if (g.health <= 0)
             {
-                foreach (Collider c3 in g.GetComponentsInChildren<Collider>())
+                foreach (Collider deadCollider in g.GetComponentsInChildren<Collider>())
                 {
                     foreach (Collider c in GetComponentsInChildren<Collider>())
                     {
-                        Physics.IgnoreCollision(c3, c);
+                        Physics.IgnoreCollision(deadCollider, c);
                     }
                 }
             }
@@ -106,7 +106,7 @@ public class goon : MonoBehaviour
 
     void die()
     {
-        if (alive != false)
+        if (alive)
         {
             alive = false;
             ragdoll();
@@ -253,16 +253,16 @@ public class goon : MonoBehaviour
     }
     void setupLimbs()
     {
-        string[] t = { "Shells" };
+        string[] listNames = { "Shells" };
         transform.Find("Armature").gameObject.layer = 9;
-        var scale = new Vector3(0.01f, 0.01f, 0.01f);
+        var boxSize = new Vector3(0.01f, 0.01f, 0.01f);
 
-        foreach (Transform h in transform.Find("Armature/pelvis").gameObject.GetComponentsInChildren<Transform>())
+        foreach (Transform limb in transform.Find("Armature/pelvis").gameObject.GetComponentsInChildren<Transform>())
         {
             bool contains = false;
-            foreach (string b in t)
+            foreach (string n in listNames)
             {
-                if (h.name == b)
+                if (limb.name == n)
                 {
                     contains = true;
 
@@ -271,22 +271,22 @@ public class goon : MonoBehaviour
             }
             if (!contains)
             {
-                h.gameObject.AddComponent<BoxCollider>();
-                h.gameObject.GetComponent<BoxCollider>().size = scale;
-                h.gameObject.AddComponent<Rigidbody>();
-                h.GetComponent<Rigidbody>().isKinematic = true;
+                limb.gameObject.AddComponent<BoxCollider>();
+                limb.gameObject.GetComponent<BoxCollider>().size = boxSize;
+                limb.gameObject.AddComponent<Rigidbody>();
+                limb.GetComponent<Rigidbody>().isKinematic = true;
 
             }
 
         }
 
 
-        foreach (Transform h in transform.Find("Armature/pelvis").gameObject.GetComponentsInChildren<Transform>())
+        foreach (Transform limb in transform.Find("Armature/pelvis").gameObject.GetComponentsInChildren<Transform>())
         {
             bool contains = false;
-            foreach (string b in t)
+            foreach (string n in listNames)
             {
-                if (h.name == b)
+                if (limb.name == n)
                 {
                     contains = true;
 
@@ -295,14 +295,14 @@ public class goon : MonoBehaviour
             }
             if (!contains)
             {
-                Physics.IgnoreCollision(GetComponent<Collider>(), h.GetComponent<Collider>());
+                Physics.IgnoreCollision(GetComponent<Collider>(), limb.GetComponent<Collider>());
 
                 foreach (Collider c in transform.Find("Armature/pelvis").GetComponentsInChildren<Collider>())
                 {
-                    Physics.IgnoreCollision(h.GetComponent<Collider>(), c);
+                    Physics.IgnoreCollision(limb.GetComponent<Collider>(), c);
 
                 }
-                h.gameObject.layer = 9;
+                limb.gameObject.layer = 9;
             }
 
 
@@ -318,23 +318,23 @@ public class goon : MonoBehaviour
         rb.useGravity = true;
         StopAllCoroutines();
         transform.Find("Armature").gameObject.layer = 0;
-        foreach (Transform h in transform.Find("Armature/pelvis").gameObject.GetComponentsInChildren<Transform>())
+        foreach (Transform limb in transform.Find("Armature/pelvis").gameObject.GetComponentsInChildren<Transform>())
         {
-            h.GetComponent<Rigidbody>().isKinematic = false;
-            if (h.name != "pelvis" && h.name != "Shells")
+            limb.GetComponent<Rigidbody>().isKinematic = false;
+            if (limb.name != "pelvis" && limb.name != "Shells")
             {
-                h.gameObject.AddComponent<ConfigurableJoint>();
+                limb.gameObject.AddComponent<ConfigurableJoint>();
 
             }
         }
 
-        foreach (Transform h in transform.Find("Armature/pelvis").gameObject.GetComponentsInChildren<Transform>())
+        foreach (Transform limb in transform.Find("Armature/pelvis").gameObject.GetComponentsInChildren<Transform>())
         {
-            var joint = h.GetComponent<ConfigurableJoint>();
-            if (h.transform.parent.GetComponent<Rigidbody>())
+            var joint = limb.GetComponent<ConfigurableJoint>();
+            if (limb.transform.parent.GetComponent<Rigidbody>())
             {
-                SoftJointLimit sjl = new SoftJointLimit();
-                joint.connectedBody = h.transform.parent.GetComponent<Rigidbody>();
+                SoftJointLimit limit = new SoftJointLimit();
+                joint.connectedBody = limb.transform.parent.GetComponent<Rigidbody>();
                 joint.xMotion = ConfigurableJointMotion.Limited;
                 joint.yMotion = ConfigurableJointMotion.Limited;
                 joint.zMotion = ConfigurableJointMotion.Limited;
@@ -345,23 +345,23 @@ public class goon : MonoBehaviour
                 joint.angularZMotion = ConfigurableJointMotion.Limited;
 
                 //x line 
-                sjl.limit = 177;
-                joint.highAngularXLimit = sjl;
-                sjl.limit = 0;
-                joint.lowAngularXLimit = sjl;
-                sjl.limit = 50;
-                joint.angularYLimit = sjl;
-                joint.angularZLimit = sjl;
+                limit.limit = 177;
+                joint.highAngularXLimit = limit;
+                limit.limit = 0;
+                joint.lowAngularXLimit = limit;
+                limit.limit = 50;
+                joint.angularYLimit = limit;
+                joint.angularZLimit = limit;
 
 
             }
 
             foreach (Collider c in transform.Find("Armature/pelvis").GetComponentsInChildren<Collider>())
             {
-                Physics.IgnoreCollision(h.GetComponent<Collider>(), c);
+                Physics.IgnoreCollision(limb.GetComponent<Collider>(), c);
 
             }
-            h.gameObject.layer = 0;
+            limb.gameObject.layer = 0;
 
 
         }
