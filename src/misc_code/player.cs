@@ -280,12 +280,12 @@ public class player : MonoBehaviour
         //firing speed
         fireRate -= 1 * Time.deltaTime;
         //layermask to raycast
-        LayerMask marked = LayerMask.GetMask("Default", "Limbs");
+        LayerMask mask = LayerMask.GetMask("Default", "Limbs");
         //hit vec3
         Vector3 target = Vector3.zero;
         //make raycast
         RaycastHit hit;
-        if (Physics.Raycast(cam.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0)), out hit, 100, marked))
+        if (Physics.Raycast(cam.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0)), out hit, 100, mask))
         {
             if (hit.transform != null)
             {
@@ -497,27 +497,27 @@ public class player : MonoBehaviour
     {
         float sensitivity = 2;
         rb.angularVelocity = Vector3.zero;
-        Quaternion rotat = Quaternion.Euler(0, Input.GetAxis("Mouse X") * sensitivity, 0);
-        transform.rotation = transform.rotation * rotat;
+        Quaternion rotation = Quaternion.Euler(0, Input.GetAxis("Mouse X") * sensitivity, 0);
+        transform.rotation = transform.rotation * rotation;
         if (Mathf.Abs(transform.rotation.x) > 0 || Mathf.Abs(transform.rotation.z) > 0)
         {
-            rotat = transform.rotation;
-            rotat.eulerAngles = new Vector3(0, rotat.eulerAngles.y, 0);
-            transform.rotation = rotat;
+            rotation = transform.rotation;
+            rotation.eulerAngles = new Vector3(0, rotation.eulerAngles.y, 0);
+            transform.rotation = rotation;
         }
     }
     bool grounded()
     {
-        LayerMask marked = LayerMask.GetMask("Default");
+        LayerMask mask = LayerMask.GetMask("Default");
 
         //boxcast downwards
-        if (Physics.BoxCast(transform.position, GetComponent<BoxCollider>().bounds.extents, -transform.up, transform.rotation, 0.12f, marked))
+        if (Physics.BoxCast(transform.position, GetComponent<BoxCollider>().bounds.extents, -transform.up, transform.rotation, 0.12f, mask))
         {
             return true;
         }
         else
         {
-            if (Physics.Raycast(transform.position, -transform.up, 0.8f, marked))
+            if (Physics.Raycast(transform.position, -transform.up, 0.8f, mask))
             {
                 return true;
             }
@@ -527,7 +527,7 @@ public class player : MonoBehaviour
     void CamStick()
     {
         //layermask to raycast
-        LayerMask marked = LayerMask.GetMask("Default");
+        LayerMask mask = LayerMask.GetMask("Default");
         float sensitivity = 2;
 
 
@@ -546,7 +546,7 @@ public class player : MonoBehaviour
         RaycastHit hit;
         Vector3 fixPosAdjHeight;
         //checking if player is too close to a wall
-        if (Physics.Raycast(transform.position + origin, dirVec, out hit, length, marked))
+        if (Physics.Raycast(transform.position + origin, dirVec, out hit, length, mask))
         {
             if (hit.transform != null)
             {
@@ -579,32 +579,32 @@ public class player : MonoBehaviour
         Vector3 boxSize = new Vector3(0.01f, 0.01f, 0.01f);
         transform.Find("Armature").gameObject.layer = 9;
         
-            foreach (Transform temp in transform.Find("Armature/pelvis").gameObject.GetComponentsInChildren<Transform>())
+            foreach (Transform limb in transform.Find("Armature/pelvis").gameObject.GetComponentsInChildren<Transform>())
             {
                 bool check = false;
                 foreach (string n in listNames)
                 {
-                    if(temp.name == n)
+                    if(limb.name == n)
                     {
                         check = true;
                     }
                 }
                 if (!check)
                 {
-                    temp.gameObject.AddComponent<BoxCollider>();
-                    temp.gameObject.GetComponent<BoxCollider>().size = boxSize;
-                    temp.gameObject.AddComponent<Rigidbody>();
-                    temp.GetComponent<Rigidbody>().isKinematic = true;
+                    limb.gameObject.AddComponent<BoxCollider>();
+                    limb.gameObject.GetComponent<BoxCollider>().size = boxSize;
+                    limb.gameObject.AddComponent<Rigidbody>();
+                    limb.GetComponent<Rigidbody>().isKinematic = true;
 
                 }
 
             }
-            foreach (Transform temp in transform.Find("Armature/pelvis").gameObject.GetComponentsInChildren<Transform>())
+            foreach (Transform limb in transform.Find("Armature/pelvis").gameObject.GetComponentsInChildren<Transform>())
             {
                 bool check = false;
                 foreach (string n in listNames)
                 {
-                    if (temp.name == n)
+                    if (limb.name == n)
                     {
                         check = true;
                     }
@@ -612,13 +612,13 @@ public class player : MonoBehaviour
                 if (!check)
                 {
                     //set ignore
-                    Physics.IgnoreCollision(GetComponent<Collider>(), temp.GetComponent<Collider>());
+                    Physics.IgnoreCollision(GetComponent<Collider>(), limb.GetComponent<Collider>());
                     foreach (Collider c in transform.Find("Armature/pelvis").GetComponentsInChildren<Collider>())
                     {
-                        Physics.IgnoreCollision(temp.GetComponent<Collider>(), c);
+                        Physics.IgnoreCollision(limb.GetComponent<Collider>(), c);
                     }
 
-                    temp.gameObject.layer = 9;
+                    limb.gameObject.layer = 9;
 
                 }
 
@@ -637,43 +637,43 @@ public class player : MonoBehaviour
             transform.Find("Armature").gameObject.layer = 0;
 
             //make limb rigidbodies non-kinematic and add configurable joints
-            foreach (Transform temp in transform.Find("Armature/pelvis").gameObject.GetComponentsInChildren<Transform>())
+            foreach (Transform limb in transform.Find("Armature/pelvis").gameObject.GetComponentsInChildren<Transform>())
             {
                 bool check = false;
                 foreach (string n in listNames)
                 {
-                    if (temp.name == n)
+                    if (limb.name == n)
                     {
                         check = true;
                     }
                 }
                 if (!check)
                 {
-                    temp.GetComponent<Rigidbody>().isKinematic = false;
-                    temp.gameObject.AddComponent<ConfigurableJoint>();
+                    limb.GetComponent<Rigidbody>().isKinematic = false;
+                    limb.gameObject.AddComponent<ConfigurableJoint>();
 
                 }
 
             }
 
             //connect each joint to its parent and limit it
-            foreach (Transform temp in transform.Find("Armature/pelvis").gameObject.GetComponentsInChildren<Transform>())
+            foreach (Transform limb in transform.Find("Armature/pelvis").gameObject.GetComponentsInChildren<Transform>())
             {
                 bool check = false;
                 foreach (string n in listNames)
                 {
-                    if(temp.name == n)
+                    if(limb.name == n)
                     {
                         check = true;
                     }
                 }
                 if (!check)
                 {
-                    ConfigurableJoint joint = temp.GetComponent<ConfigurableJoint>();
-                    if ((temp.transform.parent).GetComponent<Rigidbody>())
+                    ConfigurableJoint joint = limb.GetComponent<ConfigurableJoint>();
+                    if (limb.transform.parent.GetComponent<Rigidbody>())
                     {
                         SoftJointLimit limit = new SoftJointLimit();
-                        joint.connectedBody = (temp.transform.parent).GetComponent<Rigidbody>();
+                        joint.connectedBody = limb.transform.parent.GetComponent<Rigidbody>();
                         joint.xMotion = ConfigurableJointMotion.Locked;
                         joint.yMotion = ConfigurableJointMotion.Locked;
                         joint.zMotion = ConfigurableJointMotion.Locked;
@@ -692,10 +692,10 @@ public class player : MonoBehaviour
                     }
                     foreach (Collider c in transform.Find("Armature/pelvis").GetComponentsInChildren<Collider>())
                     {
-                        Physics.IgnoreCollision(temp.GetComponent<Collider>(), c);
+                        Physics.IgnoreCollision(limb.GetComponent<Collider>(), c);
                     }
 
-                    temp.gameObject.layer = 0;
+                    limb.gameObject.layer = 0;
 
                 }
 
