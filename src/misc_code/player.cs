@@ -160,7 +160,7 @@ public class player : MonoBehaviour
                 int pistol = 0;
                 if (weaponNum != pistol)
                 {
-                    weaponNum = 0;
+                    weaponNum = pistol;
                     wep = "beretta";
 
                     anim.ResetTrigger("switching");
@@ -172,7 +172,7 @@ public class player : MonoBehaviour
                 int shotgun = 1;
                 if (weaponNum != shotgun)
                 {
-                    weaponNum = 1;
+                    weaponNum = shotgun;
                     wep = "shotgun";
 
                     anim.ResetTrigger("switching");
@@ -427,9 +427,6 @@ public class player : MonoBehaviour
         float hori = Input.GetAxis("Horizontal");
         float verti = Input.GetAxis("Vertical");
 
-        Vector3 temp = boost;
-
-        
         if (grounded())
         {
             if (hori == 0 && verti == 0)
@@ -476,7 +473,7 @@ public class player : MonoBehaviour
         vert = Mathf.Clamp(vert, -10, 100);
         Vector3 vel = new Vector3(hori * speed, vert, verti * speed);
         vel = transform.rotation * vel;
-        rb.velocity = vel + temp;
+        rb.velocity = vel + boost;
     }
 
     void dodge()
