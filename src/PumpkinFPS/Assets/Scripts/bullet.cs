@@ -76,29 +76,29 @@ public class bullet : MonoBehaviour
         lastPos = transform.position;
     }
 
-    private float modCheck(Transform h)
+    private float modCheck(Transform limb)
     {
         //modifier check
 
-        if (h.transform.name.Contains("Arm"))
+        if (limb.name.Contains("Arm"))
         {
             Debug.Log("Arm HIT!");
             return 2;
 
         }
-        if (h.transform.name.Contains("Leg"))
+        if (limb.name.Contains("Leg"))
         {
             Debug.Log("Leg HIT!");
             return 3;
 
         }
-        if (h.transform.name.Contains("torso"))
+        if (limb.name.Contains("torso"))
         {
             Debug.Log("Torso HIT!");
             return 4;
 
         }
-        if (h.transform.name.Contains("head"))
+        if (limb.name.Contains("head"))
         {
             Debug.Log("HEADSHOT!!");
             return 10;
@@ -158,15 +158,15 @@ public class bullet : MonoBehaviour
 
         wound.z = target.transform.position.z;
         var angle = Vector3.SignedAngle(target.transform.up, wound - target.transform.position, target.transform.forward);
-        var h = target.transform.up;
-        h = Quaternion.AngleAxis(angle, target.transform.forward) * h;
-        h = h.normalized;
+        var hurtDir = target.transform.up;
+        hurtDir = Quaternion.AngleAxis(angle, target.transform.forward) * hurtDir;
+        hurtDir = hurtDir.normalized;
 
 
         anim.SetTrigger("hurting");
-        anim.SetFloat("hurtX", h.x);
-        anim.SetFloat("hurtY", h.y);
-        Debug.Log(h);
+        anim.SetFloat("hurtX", hurtDir.x);
+        anim.SetFloat("hurtY", hurtDir.y);
+        Debug.Log(hurtDir);
 
     }
 }
